@@ -1,5 +1,3 @@
-using HslCommunication.Core;
-using HslCommunication.Profinet.Keyence;
 using Microsoft.Extensions.Logging;
 using SqlSugar;
 using System.Collections.Concurrent;
@@ -66,13 +64,13 @@ public partial class ReadPLCDataService : IReadPLCDataService
                 lastCollect.intraday_eqmt_work_time = pubData.intraday_eqmt_work_time;
                 lastCollect.intraday_eqmt_stop_time = pubData.intraday_eqmt_stop_time;
                 lastCollect.intraday_eqmt_work_rate = pubData.intraday_eqmt_work_rate;
+                isErrorStop = lastCollect.intraday_eqmt_stop_times < pubData.intraday_eqmt_stop_times;
                 lastCollect.intraday_eqmt_stop_times = pubData.intraday_eqmt_stop_times;
                 lastCollect.oee = CalOEE(pubData, eqmt?.strand_speed, lastCollect.speed);
                 lastCollect.update_time = shiftBeginTime;
                 lastCollect.gmt_modified = shiftBeginTime;
                 await _eqmtCollectDailyShiftRep.UpdateAsync(lastCollect);
                 shiftBeginTime = lastCollect.shift_begin_dt ?? shiftBeginTime;
-                isErrorStop = lastCollect.intraday_eqmt_stop_times < pubData.intraday_eqmt_stop_times;
             }
             if (isErrorStop)
             {
@@ -86,5 +84,31 @@ public partial class ReadPLCDataService : IReadPLCDataService
             await _eqmtCollectQCResultRep.InsertAsync(eqmtQCs.Where(x => x.except_type == 0));
         }
 
+    }
+
+    private static EqmtExcept ConvertExept(EqmtExceptHis reading, EqmtExceptMaster? master)
+    {
+        return new EqmtExcept
+        {
+            collect_id = reading.collect_id,
+            eqmt_id = reading.eqmt_id,
+            registor_address = reading.registor_address,
+            qc_result = reading.qc_result,
+            except_type = master?.except_type,
+        };
+    }
+
+    private static EqmtCollectQCResult ConvertQC(EqmtExceptHis reading, EqmtExceptMaster? master)
+    {
+        return new EqmtCollectQCResult
+        {
+            collect_id = reading.collect_id,
+            eqmt_id = reading.eqmt_id,
+            registor_address = reading.registor_address,
+            qc_result = reading.qc_result,
+            except_type = master?.except_type,
+            except_type_name = master?.except_type_name,
+            except_message = master?.except_message,
+        };
     }
 }

@@ -295,7 +295,7 @@ namespace dralavel.Services.ReadPLC
 
                     await _eqmtExceptHisRep.InsertAsync(exceptHisList);
 
-                    await DailyShiftData(newPub, exceptHisList);
+                    await CollectDataDaily01(newPub, exceptHisList);
                 }
             }
             catch (Exception e)

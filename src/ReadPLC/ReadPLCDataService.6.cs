@@ -4,7 +4,6 @@ using System.Data.Common;
 using dralavel.Common;
 using dralavel.Model.Entity;
 using dralavel.Repository;
-using dralavel.Services.PLC;
 
 namespace dralavel.Services.ReadPLC
 {

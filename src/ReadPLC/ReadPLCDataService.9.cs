@@ -1,5 +1,3 @@
-using HslCommunication.ModBus;
-using SqlSugar.Extensions;
 using dralavel.Common;
 using dralavel.Model.Entity;
 using dralavel.Model.Enum;
@@ -9,6 +7,16 @@ namespace dralavel.Services.ReadPLC
 {
     public partial class ReadPLCDataService : IReadPLCDataService
     {
+        /// <summary>
+        /// Statuses under which the shift's crack rate, MTBF/MTTR and capacities are written.
+        /// </summary>
+        private static readonly List<EqmtStatus> eqmt_status_codeTypy = new List<EqmtStatus> { EqmtStatus.Running };
+
+        /// <summary>
+        /// Statuses under which the two shifts' yield rate is written.
+        /// </summary>
+        private static readonly List<EqmtStatus> eqmt_statusTypy = new List<EqmtStatus> { EqmtStatus.Running };
+
         public async Task UpdateAndAddDBAsync(EqmtPubData pubData, List<EqmtExceptHis> exceptList)
         {
             var baseList = (await DBServerProvider.DB.Queryable<EqmtBase>().In(pubData.eqmt_id).ToListAsync()).FirstOrDefault();

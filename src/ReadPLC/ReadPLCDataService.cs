@@ -1,7 +1,6 @@
 using HslCommunication;
 using HslCommunication.Profinet.Melsec;
 using Microsoft.Extensions.Logging;
-using dralavel.Model.Dto;
 using dralavel.Model.Entity;
 using dralavel.Repository;
 

@@ -1,0 +1,9 @@
+namespace dralavel.Services.ERP.Dtos;
+
+public class ProductQtyDto
+{
+}
+
+public class ProductOkRateDto
+{
+}

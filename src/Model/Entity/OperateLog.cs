@@ -1,0 +1,9 @@
+namespace dralavel.Model.Entity
+{
+    /// <summary>
+    /// Operation log
+    /// </summary>
+    public class OperateLog : RootEntityTkey<long>
+    {
+    }
+}
