@@ -150,7 +150,8 @@ namespace Tests
             await Services.Store(
                 new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "M6001", except_type = 1 },
                 new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "M6002", except_type = 4 },
-                new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R801", except_type = 0, except_type_name = "QC", except_message = "diameter" });
+                new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R801", except_type = 0, except_type_name = "QC", except_message = "diameter" },
+                new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R802", except_type = 0 });
             using var main = new MelsecPlcServer();
             using var words = new MelsecPlcServer();
             main.SetBit("M610", true);
@@ -158,27 +159,30 @@ namespace Tests
             main.SetBit("M6001", true);
             main.SetBit("M6002", true);
             words.SetInt32("R622", 100);
-            words.SetInt32("R602", 50);
-            words.SetWord("R652", 1);
+            words.SetInt32("R602", 600);
+            words.SetWord("R652", 2);
             words.SetInt32("R801", 7);
+            words.SetInt32("R803", 9);
 
             await Services.Plc.ReadDataLine18(Input(eqmt, main, words));
 
             var shift = (await Services.Rows<EqmtCollectDailyShift>(x => x.eqmt_id == eqmt)).Single();
-            Assert.Equal((100, 50, 3600, "L1818"), (shift.total_product_qty, shift.intraday_product_qty, shift.intraday_eqmt_run_time, shift.line_name));
+            Assert.Equal((100, 600, 7200, "L1818", 5), (shift.total_product_qty, shift.intraday_product_qty, shift.intraday_eqmt_run_time, shift.line_name, shift.speed));
             Assert.Empty(await Excepts(eqmt));
-            var qc = (await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt)).Single();
+            var qc = (await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt)).First(x => x.registor_address == "R801");
             Assert.Equal(("R801", 7, 0, "QC", "diameter"), (qc.registor_address, qc.qc_result, qc.except_type, qc.except_type_name, qc.except_message));
 
             words.SetInt32("R622", 120);
-            words.SetInt32("R602", 60);
+            words.SetInt32("R602", 900);
             words.SetWord("R689", 2);
+            words.SetInt32("R803", 0);
             await Services.Plc.ReadDataLine18(Input(eqmt, main, words));
 
             var updated = (await Services.Rows<EqmtCollectDailyShift>(x => x.eqmt_id == eqmt)).Single();
-            Assert.Equal((shift.id, 120, 60, 2), (updated.id, updated.total_product_qty, updated.intraday_product_qty, updated.intraday_eqmt_stop_times));
+            Assert.Equal((shift.id, 120, 900, 2, 7), (updated.id, updated.total_product_qty, updated.intraday_product_qty, updated.intraday_eqmt_stop_times, updated.speed));
             Assert.Equal(new[] { "M6001::1" }, await Excepts(eqmt));
-            Assert.All(await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt), r => Assert.Equal(("R801", 0), (r.registor_address, r.except_type)));
+            var qcs = (await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt)).Select(r => (r.registor_address, r.qc_result, r.shift_begin_dt));
+            Assert.Equal(new[] { ("R801", (int?)7, shift.shift_begin_dt) }, qcs);
         }
 
         [Theory]

@@ -30,7 +30,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
                     product_type = pubData.product_type,
                     product_type_name = product?.product_type_name,
                     shift_begin_dt = shiftBeginTime,
-                    speed = pubData.intraday_product_qty / pubData.intraday_eqmt_run_time * 60,
+                    speed = pubData.intraday_product_qty * 60 / pubData.intraday_eqmt_run_time,
                     total_product_qty = pubData.total_product_qty,
                     intraday_product_qty = pubData.intraday_product_qty,
                     intraday_ok_qty = pubData.intraday_ok_qty,
@@ -54,7 +54,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
             {
                 if (lastCollect.total_product_qty == pubData.total_product_qty)
                     return;
-                lastCollect.speed = pubData.intraday_product_qty / pubData.intraday_eqmt_run_time * 60;
+                lastCollect.speed = pubData.intraday_product_qty * 60 / pubData.intraday_eqmt_run_time;
                 lastCollect.total_product_qty = pubData.total_product_qty;
                 lastCollect.intraday_product_qty = pubData.intraday_product_qty;
                 lastCollect.intraday_ok_qty = pubData.intraday_ok_qty;
@@ -79,7 +79,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
                 await _eqmtExceptRep.InsertAsync(eqmtExcepts.Where(x => targetTypes.Contains(x.except_type ?? 0)));
             }
 
-            var eqmtQCs = exceptList.GroupJoin(prodExcept, r => r.registor_address, m => m.registor_address, (r, ml) => new { r, ml }).SelectMany(a => a.ml.DefaultIfEmpty(), (a, m) => ConvertQC(a.r, m));
+            var eqmtQCs = exceptList.GroupJoin(prodExcept, r => r.registor_address, m => m.registor_address, (r, ml) => new { r, ml }).SelectMany(a => a.ml.DefaultIfEmpty(), (a, m) => ConvertQC(a.r, m, shiftBeginTime));
             await _eqmtCollectQCResultRep.DeleteAsync(x => x.eqmt_id == pubData.eqmt_id && x.shift_begin_dt == shiftBeginTime);
             await _eqmtCollectQCResultRep.InsertAsync(eqmtQCs.Where(x => x.except_type == 0));
         }
@@ -98,10 +98,11 @@ public partial class ReadPLCDataService : IReadPLCDataService
         };
     }
 
-    private static EqmtCollectQCResult ConvertQC(EqmtExceptHis reading, EqmtExceptMaster? master)
+    private static EqmtCollectQCResult ConvertQC(EqmtExceptHis reading, EqmtExceptMaster? master, DateTime shiftBeginTime)
     {
         return new EqmtCollectQCResult
         {
+            shift_begin_dt = shiftBeginTime,
             collect_id = reading.collect_id,
             eqmt_id = reading.eqmt_id,
             registor_address = reading.registor_address,
