@@ -16,7 +16,7 @@ plc.SetInt32("D5032", 52000);     // total quantity
 plc.SetInt32("D10398", 5400);     // today's quantity
 plc.SetInt32("D10448", 5300);     // today's good quantity
 plc.SetFloat("D10650", 0.98f);    // yield
-plc.SetInt32("D10700", 3000);     // work time (s)
+plc.SetInt32("D10700", 3000);     // run time (s)
 plc.SetInt32("D10750", 600);      // stop time (s)
 plc.SetBit("L272", true);         // product type 2
 plc.SetBit("M161", true);         // an exception

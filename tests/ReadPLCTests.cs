@@ -2,6 +2,8 @@ using dralavel.Model.Entity;
 using dralavel.Model.Enum;
 using dralavel.Services.ReadPLC;
 using MelsecPlc;
+using System.Net;
+using System.Net.Sockets;
 
 namespace Tests
 {
@@ -54,7 +56,7 @@ namespace Tests
             Eqmt13 row = line == 13 ? (await Services.Rows<Eqmt13>(x => x.eqmt_id == eqmt)).Single() : (await Services.Rows<Eqmt15>(x => x.eqmt_id == eqmt)).Single();
             Assert.Equal((0, 1, 100, 300, 0.5m, 1), ((int)row.l271, (int)row.l272, row.d60, row.d10398, row.d10650, (int)row.m88));
             var pub = (await Services.Rows<EqmtPubData>(x => x.eqmt_id == eqmt)).Single();
-            Assert.Equal(("2", "Cable(Spec2)", 9000, 20, 3600, 3000, 600), (pub.product_type, pub.product_type_name, pub.total_product_qty, pub.intraday_ng_qty, pub.intraday_eqmt_run_time, pub.intraday_eqmt_work_time, pub.intraday_eqmt_stop_time));
+            Assert.Equal(("2", "Cable(Spec2)", 9000, 20, 3000, 3600, 600), (pub.product_type, pub.product_type_name, pub.total_product_qty, pub.intraday_ng_qty, pub.intraday_eqmt_run_time, pub.intraday_eqmt_work_time, pub.intraday_eqmt_stop_time));
             Assert.Equal((1, 1, 1), ((int)pub.eqmt_status, (int)pub.eqmt_except_flag, (int)pub.eqmt_alarm_flag));
             Assert.Equal(new[] { "B0001A::", "L101::" }, await Excepts(eqmt));
 
@@ -74,7 +76,7 @@ namespace Tests
             int eqmt = 1600 + line;
             await AddBase(eqmt, "4");
             using var plc = new MelsecPlcServer();
-            plc.SetBit("B500", true);
+            plc.SetBit("M40", true);
             plc.SetInt32("D10", 4);
             plc.SetWord("D0", 90);
             plc.SetInt32("D4002", 500);
@@ -90,6 +92,7 @@ namespace Tests
             plc.SetBit("M6005", true);
             plc.SetBit("M6600", true);
             plc.SetInt32("R401", 7);
+            plc.SetInt32("R403", 3);
             var service = Services.Plc;
             Func<EquipInput, Task> read = line == 16 ? service.ReadDataLine16 : service.ReadDataLine19;
 
@@ -97,7 +100,7 @@ namespace Tests
             plc.SetBit("M6490", true);
             await read(Input(eqmt, plc));
             plc.SetBit("M6490", false);
-            plc.SetBit("B500", false);
+            plc.SetBit("M40", false);
             await read(Input(eqmt, plc));
 
             Eqmt16 row = line == 16 ? (await Services.Rows<Eqmt16>(x => x.eqmt_id == eqmt)).First() : (await Services.Rows<Eqmt19>(x => x.eqmt_id == eqmt)).First();
@@ -107,7 +110,7 @@ namespace Tests
             Assert.Equal(("4", "Cable(Spec4)", 500, 10, 0.98m, 0.75m), (pub.product_type, pub.product_type_name, pub.intraday_product_qty, pub.intraday_ng_qty, pub.intraday_yield_rate, pub.intraday_eqmt_work_rate));
             Assert.Equal((3723, 7205, 600), (pub.intraday_eqmt_run_time, pub.intraday_eqmt_work_time, pub.intraday_eqmt_stop_time));
             Assert.Equal(new byte[] { 1, 2, 0 }, pubs.Select(p => p.eqmt_status));
-            Assert.Equal(new[] { "M6005::", "M6600::", "R401:7:" }, await Excepts(eqmt));
+            Assert.Equal(new[] { "M6005::", "M6600::", "R401:7:", "R403:3:" }, await Excepts(eqmt));
         }
 
         [Fact]
@@ -132,6 +135,7 @@ namespace Tests
             words.SetWord("R672", 80);
             words.SetWord("R689", 2);
             words.SetInt32("R801", 5);
+            words.SetInt32("R803", 6);
 
             await Services.Plc.ReadDataLine17(Input(eqmt, main, words));
 
@@ -139,7 +143,7 @@ namespace Tests
             Assert.Equal(("3", 80, 8000, 400), (row.d10, row.d0, row.r622, row.r602));
             var pub = (await Services.Rows<EqmtPubData>(x => x.eqmt_id == eqmt)).Single();
             Assert.Equal(("Cable(Spec3)", 10, 0.975m, 9000, 10800, 900, 80m, 2, 1), (pub.product_type_name, pub.intraday_ng_qty, pub.intraday_yield_rate, pub.intraday_eqmt_run_time, pub.intraday_eqmt_work_time, pub.intraday_eqmt_stop_time, pub.intraday_eqmt_work_rate, pub.intraday_eqmt_stop_times, (int)pub.eqmt_status));
-            Assert.Equal(new[] { "M6010::", "R801:5:" }, await Excepts(eqmt));
+            Assert.Equal(new[] { "M6010::", "R801:5:", "R803:6:" }, await Excepts(eqmt));
         }
 
         [Fact]
@@ -151,7 +155,7 @@ namespace Tests
                 new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "M6001", except_type = 1 },
                 new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "M6002", except_type = 4 },
                 new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R801", except_type = 0, except_type_name = "QC", except_message = "diameter" },
-                new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R802", except_type = 0 });
+                new EqmtExceptMaster { eqmt_id = eqmt, registor_address = "R803", except_type = 0 });
             using var main = new MelsecPlcServer();
             using var words = new MelsecPlcServer();
             main.SetBit("M610", true);
@@ -169,7 +173,9 @@ namespace Tests
             var shift = (await Services.Rows<EqmtCollectDailyShift>(x => x.eqmt_id == eqmt)).Single();
             Assert.Equal((100, 600, 7200, "L1818", 5), (shift.total_product_qty, shift.intraday_product_qty, shift.intraday_eqmt_run_time, shift.line_name, shift.speed));
             Assert.Empty(await Excepts(eqmt));
-            var qc = (await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt)).First(x => x.registor_address == "R801");
+            var qcRows = await Services.Rows<EqmtCollectQCResult>(x => x.eqmt_id == eqmt);
+            Assert.Equal(new[] { "R801", "R803" }, qcRows.Select(x => x.registor_address).OrderBy(x => x));
+            var qc = qcRows.First(x => x.registor_address == "R801");
             Assert.Equal(("R801", 7, 0, "QC", "diameter"), (qc.registor_address, qc.qc_result, qc.except_type, qc.except_type_name, qc.except_message));
 
             words.SetInt32("R622", 120);
@@ -228,28 +234,35 @@ namespace Tests
             await Services.Store(new EqmtBase { eqmt_id = eqmt, eqmt_code = "E1500", product_code = "P1500" });
             await Services.Store(new EqmtProductSpec { product_code = "P1500", eqmt_id = eqmt });
             await Services.Store(new EqmtExceptMaster { except_type_id = 51, eqmt_code = "E1500", except_type = 2, except_type_name = "Break", except_message = "wire broke" });
+            await Services.Store(new EqmtExceptHis { eqmt_id = eqmt, collect_id = "c1498", registor_address = "M9" });
+            var service = Services.Plc;
+
+            // No shift row covers the time yet: the KPIs stay 0.
+            await service.UpdateAndAddDBAsync(new EqmtPubData { eqmt_id = eqmt, collect_id = "c1499", eqmt_status_code = (int)EqmtStatus.Running }, new List<EqmtExceptHis>());
+            var noShift = (await Services.Rows<EqmtBase>(x => x.eqmt_id == eqmt)).Single();
+            Assert.Equal(("E1500", "0", "0", 0m, 0m), (noShift.eqmt_code, noShift.crack_rate, noShift.yield_rate, noShift.mtbf, noShift.capacity_rate));
+
             await Services.Store(
                 new EqmtCollectDailyShift { shift_begin_time = now.AddHours(-1), shift_end_time = now.AddHours(1), total_cnt = 200, qualified_cnt = 190, p_total_cnt = 400, plan_work_time = 480 },
                 new EqmtCollectDailyShift { shift_begin_time = now.AddDays(-1).AddHours(-1), shift_end_time = now.AddDays(-1).AddHours(1), total_cnt = 100, qualified_cnt = 90 });
             var exceptList = new List<EqmtExceptHis> { new EqmtExceptHis { eqmt_id = eqmt, collect_id = "c1500", registor_address = "M1", except_type = 51, qc_result = 3, eqmt_except_level = 2 } };
-            var service = Services.Plc;
 
             await service.UpdateAndAddDBAsync(new EqmtPubData { eqmt_id = eqmt, collect_id = "c1500", eqmt_status_code = (int)EqmtStatus.Running, lot_num = "LOT1" }, exceptList);
 
             var running = (await Services.Rows<EqmtBase>(x => x.eqmt_id == eqmt)).Single();
             Assert.Equal((1, 0, "LOT1"), (running.eqmt_structure, running.eqmt_valid, running.lot_num));
-            Assert.Equal((0.05m.ToString("00.00%"), (20m / 300).ToString("00.00%")), (running.crack_rate, running.yield_rate));
+            Assert.Equal((0.05m.ToString("00.00%"), (280m / 300).ToString("00.00%"), "E1500"), (running.crack_rate, running.yield_rate, running.eqmt_code));
             Assert.Equal((480m, 480m, 400m, 200m, 400m, 0.5m), (running.mtbf, running.mttr, running.nameplate_capacity, running.output_reality, running.design_capacity, running.capacity_rate));
             var qc = (await Services.Rows<EqmtCollectQCResult>(x => x.collect_id == "c1500")).Single();
             Assert.Equal(("M1", 3, 2, "Break", "wire broke"), (qc.registor_address, qc.qc_result, qc.except_type, qc.except_type_name, qc.except_message));
-            Assert.Equal("M1", (await Services.Rows<EqmtExceptHis>(x => true)).Single().registor_address);
+            Assert.Equal("M1", (await Services.Rows<EqmtExceptHis>(x => x.collect_id == "c1500")).Single().registor_address);
 
             await service.UpdateAndAddDBAsync(new EqmtPubData { eqmt_id = eqmt, collect_id = "c1501", eqmt_status_code = (int)EqmtStatus.Stopped }, new List<EqmtExceptHis>());
 
             var stopped = (await Services.Rows<EqmtBase>(x => x.eqmt_id == eqmt)).Single();
             Assert.Equal(("0", "0", 0m, 0m, 0m), (stopped.crack_rate, stopped.yield_rate, stopped.mtbf, stopped.capacity_rate, stopped.output_reality));
             Assert.Equal((1, 1), (stopped.eqmt_structure, stopped.eqmt_valid));
-            Assert.Empty(await Services.Rows<EqmtExceptHis>(x => true));
+            Assert.Equal(new[] { "M1", "M9" }, (await Services.Rows<EqmtExceptHis>(x => x.eqmt_id == eqmt)).Select(x => x.registor_address).OrderBy(x => x));
         }
 
         [Fact]
@@ -267,13 +280,13 @@ namespace Tests
             await Services.Plc.ReadDataLine13(Input(eqmt, plc));
 
             var added = await Services.Rows<EqmtCollectAddData>(x => x.eqmt_id == eqmt);
-            // time 3600/3000 * run 300/100/(3600/60) * speed 100/200 * ok 0.5
-            Assert.Equal((0.015m, "L1399", "Spec1"), (added[0].oee, added[0].line_name, added[0].product_type_name));
-            Assert.Equal(0.015m, (await Services.Rows<EqmtPubData>(x => x.eqmt_id == eqmt)).First().oee);
+            // time 3000/3600 * run 300/100/(3000/60) * speed 100/200 * ok 0.5
+            Assert.Equal((0.0125m, "L1399", "Spec1"), (Math.Round(added[0].oee, 6), added[0].line_name, added[0].product_type_name));
+            Assert.Equal(0.0125m, Math.Round((await Services.Rows<EqmtPubData>(x => x.eqmt_id == eqmt)).First().oee, 6));
             Assert.Equal(new long[] { 300, 50, 40 }, added.Select(a => a.add_qty));
             Assert.Equal(new long[] { 290, 45, 40 }, added.Select(a => a.add_qty_ok));
             Assert.Equal(new long[] { 10, 5, 0 }, added.Select(a => a.add_qty_ng));
-            Assert.Equal((3600m, 3600m), (added[0].add_during_time, added[2].add_during_time));
+            Assert.Equal((3000m, 3000m), (added[0].add_during_time, added[2].add_during_time));
             Assert.InRange(added[1].add_during_time, 0m, 60m);
 
             const int bare = 1398;
@@ -301,6 +314,21 @@ namespace Tests
             {
                 await read(input);
             }
+            // Lines 17 and 18 with only their R-word port gone.
+            using var main = new MelsecPlcServer();
+            var halfInput = new EquipInput { eqmt_id = 1999, ip = main.IpAddress, port = new List<int> { main.Port, input.port[1] } };
+            await service.ReadDataLine17(halfInput);
+            await service.ReadDataLine18(halfInput);
+            // Lines 7, 2 and 20 on a link that takes the connection and then drops it.
+            var dropping = new TcpListener(IPAddress.Loopback, 0);
+            dropping.Start();
+            _ = Task.Run(async () => { while (true) { (await dropping.AcceptTcpClientAsync()).Dispose(); } });
+            var droppingInput = new EquipInput { eqmt_id = 1999, ip = main.IpAddress, port = new List<int> { ((IPEndPoint)dropping.LocalEndpoint).Port } };
+            foreach (var read in reads.Skip(6))
+            {
+                await read(droppingInput);
+            }
+            dropping.Stop();
 
             Assert.Empty(await Services.Rows<EqmtPubData>(x => x.eqmt_id == 1999));
             Assert.Empty(await Services.Rows<EqmtCollectAddData>(x => x.eqmt_id == 1999));

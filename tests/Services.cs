@@ -8,7 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 
-// One in-memory database per process, and UpdateAndAddDBAsync deletes every EqmtExceptHis row.
+// One in-memory database per process, which all tests share.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests

@@ -181,16 +181,16 @@ namespace dralavel.Services.ReadPLC
                         }
                     }
                     var SM52 = _melsecMcNet.ReadBool($"SM52");
-                    if (SM52.Content)
+                    if (ContentOf(SM52))
                         except02.Add($"SM52");
                     var B0000F = _melsecMcNet.ReadBool($"B0000F");
-                    if (B0000F.Content)
+                    if (ContentOf(B0000F))
                         except02.Add($"B0000F");
                     var B0050F = _melsecMcNet.ReadBool($"B0050F");
-                    if (B0050F.Content)
+                    if (ContentOf(B0050F))
                         except02.Add($"B0050F");
                     var B00A0F = _melsecMcNet.ReadBool($"B00A0F");
-                    if (B00A0F.Content)
+                    if (ContentOf(B00A0F))
                         except02.Add($"B00A0F");
                     #endregion NG组合
 
@@ -217,8 +217,8 @@ namespace dralavel.Services.ReadPLC
                     newPub.intraday_ok_qty = eqmt13.d10448;
                     newPub.intraday_ng_qty = eqmt13.d10398 - eqmt13.d10448;
                     newPub.intraday_yield_rate = eqmt13.d10650;
-                    newPub.intraday_eqmt_run_time = eqmt13.d10700 + eqmt13.d10750;
-                    newPub.intraday_eqmt_work_time = eqmt13.d10700;
+                    newPub.intraday_eqmt_run_time = eqmt13.d10700;
+                    newPub.intraday_eqmt_work_time = eqmt13.d10700 + eqmt13.d10750;
                     newPub.intraday_eqmt_stop_time = eqmt13.d10750;
                     newPub.eqmt_status = eqmt13.m88;
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count() > 0);

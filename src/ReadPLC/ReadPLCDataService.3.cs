@@ -48,7 +48,7 @@ namespace dralavel.Services.ReadPLC
                     eqmt16.d4070 = _melsecMcNet.ReadInt16("D4070").Content;
                     eqmt16.d4072 = _melsecMcNet.ReadInt16("D4072").Content;
                     eqmt16.d4080 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D4080").Content, 0);
-                    eqmt16.m40 = Convert.ToByte(_melsecMcNet.ReadBool("B500").Content ? 1 : 0);      //8#生产状态
+                    eqmt16.m40 = Convert.ToByte(_melsecMcNet.ReadBool("M40").Content ? 1 : 0);      //8#生产状态
                     eqmt16.m6490 = Convert.ToByte(_melsecMcNet.ReadBool("M6490").Content ? 1 : 0);      //30#停机状态
 
                     //生产异常名称
@@ -74,7 +74,7 @@ namespace dralavel.Services.ReadPLC
                     {
                         if (R401_R464.Content[i] > 0)
                         {
-                            qcList.Add($"R{401 + i}", R401_R464.Content[i]);
+                            qcList.Add($"R{401 + i * 2}", R401_R464.Content[i]);
                         }
                     }
 

@@ -58,7 +58,7 @@ namespace dralavel.Services.ReadPLC
 
 
                     eqmt19.d4080 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D4080").Content);
-                    eqmt19.m40 = Convert.ToByte(_melsecMcNet.ReadBool("B500").Content ? 1 : 0);
+                    eqmt19.m40 = Convert.ToByte(_melsecMcNet.ReadBool("M40").Content ? 1 : 0);
                     eqmt19.m6490 = Convert.ToByte(_melsecMcNet.ReadBool("M6490").Content ? 1 : 0);
 
                     List<string> except01 = new List<string>();
@@ -83,7 +83,7 @@ namespace dralavel.Services.ReadPLC
                     for (int i = 0; i < 64; i++)
                     {
                         if (R401_R464.Content[i] > 0)
-                            qcList.Add($"R{(401 + i)}", R401_R464.Content[i]);
+                            qcList.Add($"R{(401 + i * 2)}", R401_R464.Content[i]);
                     }
 
                     var eqmtBaseInfo = (await _eqmtBaseRep.QueryAsync(x => x.eqmt_id == eqmt19.eqmt_id)).FirstOrDefault();

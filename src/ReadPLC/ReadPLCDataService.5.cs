@@ -57,14 +57,14 @@ namespace dralavel.Services.ReadPLC
                     {
                         if (r.Content[i] > 0)
                         {
-                            qcList.Add($"R{801 + i}", r.Content[i]);
+                            qcList.Add($"R{801 + i * 2}", r.Content[i]);
                         }
                     }
                 }
 
 
                 //int，bool
-                isConnSuccess = ConnectPLC(input.ip, input.port[0]);
+                isConnSuccess = isConnSuccess && isTryReadData && ConnectPLC(input.ip, input.port[0]);
                 isTryReadData = _melsecMcNet.Read("M610", 1).IsSuccess;
                 if (isConnSuccess && isTryReadData)
                 {
@@ -207,14 +207,14 @@ namespace dralavel.Services.ReadPLC
                     {
                         if (r.Content[i] > 0)
                         {
-                            qcList.Add($"R{801 + i}", r.Content[i]);
+                            qcList.Add($"R{801 + i * 2}", r.Content[i]);
                         }
                     }
                 }
 
 
                 //int，bool
-                isConnSuccess = ConnectPLC(input.ip, input.port[0]);
+                isConnSuccess = isConnSuccess && isTryReadData && ConnectPLC(input.ip, input.port[0]);
                 isTryReadData = _melsecMcNet.Read("M610", 1).IsSuccess;
                 if (isConnSuccess && isTryReadData)
                 {

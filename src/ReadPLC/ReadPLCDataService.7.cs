@@ -172,19 +172,19 @@ namespace dralavel.Services.ReadPLC
 
                     //SM52
                     var SM52 = _melsecMcNet.ReadBool("SM52");
-                    if (SM52.Content) { except02.Add("SM52"); }
+                    if (ContentOf(SM52)) { except02.Add("SM52"); }
 
                     //B0000F
                     var B0000F = _melsecMcNet.ReadBool("B0000F");
-                    if (B0000F.Content) { except02.Add("B0000F"); }
+                    if (ContentOf(B0000F)) { except02.Add("B0000F"); }
 
                     //B0050F
                     var B0050F = _melsecMcNet.ReadBool("B0050F");
-                    if (B0050F.Content) { except02.Add("B0050F"); }
+                    if (ContentOf(B0050F)) { except02.Add("B0050F"); }
 
                     //B00A0F
                     var B00A0F = _melsecMcNet.ReadBool("B00A0F");
-                    if (B00A0F.Content) { except02.Add("B00A0F"); }
+                    if (ContentOf(B00A0F)) { except02.Add("B00A0F"); }
 
                     //产品类型
                     string product_type = "";
@@ -209,8 +209,8 @@ namespace dralavel.Services.ReadPLC
                     newPub.intraday_ok_qty = eqmt15.d10448;
                     newPub.intraday_ng_qty = eqmt15.d10398 - eqmt15.d10448;
                     newPub.intraday_yield_rate = eqmt15.d10650;
-                    newPub.intraday_eqmt_run_time = eqmt15.d10700 + eqmt15.d10750;
-                    newPub.intraday_eqmt_work_time = eqmt15.d10700;
+                    newPub.intraday_eqmt_run_time = eqmt15.d10700;
+                    newPub.intraday_eqmt_work_time = eqmt15.d10700 + eqmt15.d10750;
                     newPub.intraday_eqmt_stop_time = eqmt15.d10750;
                     newPub.eqmt_status = eqmt15.m88;
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count() > 0);

@@ -28,20 +28,20 @@ namespace dralavel.Services.ReadPLC
                 var connSuccess = ConnectPLC(input.ip, input.port[0]);
                 if (connSuccess)
                 {
-                    eqmt7.d2000 = (int)_melsecMcNet.ReadInt16("D2000").Content;
-                    eqmt7.w10 = (int)_melsecMcNet.ReadInt32("W10").Content / 10;
-                    eqmt7.d9500 = _melsecMcNet.ReadInt32("D9500").Content;
-                    eqmt7.d9502 = _melsecMcNet.ReadInt32("D9502").Content;
-                    eqmt7.d9554 = _melsecMcNet.ReadInt32("D9554").Content;
-                    eqmt7.d9504 = _melsecMcNet.ReadInt32("D9504").Content;
-                    eqmt7.d9506 = _melsecMcNet.ReadInt32("D9506").Content;
-                    eqmt7.d9508 = _melsecMcNet.ReadInt32("D9508").Content;
-                    eqmt7.d9510 = _melsecMcNet.ReadInt32("D9510").Content;
-                    eqmt7.d9522 = _melsecMcNet.ReadInt32("D9522").Content;
-                    eqmt7.d9524 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9524").Content);
-                    eqmt7.d9526 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9526").Content);
-                    eqmt7.d9528 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9528").Content);
-                    eqmt7.d9530 = _melsecMcNet.ReadInt32("D9530").Content;
+                    eqmt7.d2000 = (int)ContentOf(_melsecMcNet.ReadInt16("D2000"));
+                    eqmt7.w10 = (int)ContentOf(_melsecMcNet.ReadInt32("W10")) / 10;
+                    eqmt7.d9500 = ContentOf(_melsecMcNet.ReadInt32("D9500"));
+                    eqmt7.d9502 = ContentOf(_melsecMcNet.ReadInt32("D9502"));
+                    eqmt7.d9554 = ContentOf(_melsecMcNet.ReadInt32("D9554"));
+                    eqmt7.d9504 = ContentOf(_melsecMcNet.ReadInt32("D9504"));
+                    eqmt7.d9506 = ContentOf(_melsecMcNet.ReadInt32("D9506"));
+                    eqmt7.d9508 = ContentOf(_melsecMcNet.ReadInt32("D9508"));
+                    eqmt7.d9510 = ContentOf(_melsecMcNet.ReadInt32("D9510"));
+                    eqmt7.d9522 = ContentOf(_melsecMcNet.ReadInt32("D9522"));
+                    eqmt7.d9524 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9524")));
+                    eqmt7.d9526 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9526")));
+                    eqmt7.d9528 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9528")));
+                    eqmt7.d9530 = ContentOf(_melsecMcNet.ReadInt32("D9530"));
 
                     //记录完整的历史数据
                     var product_type = "1";
@@ -100,20 +100,20 @@ namespace dralavel.Services.ReadPLC
                 var connSuccess = ConnectPLC(input.ip, input.port[0]);
                 if (connSuccess)
                 {
-                    eqmt2.d2000 = _melsecMcNet.ReadInt16("D2000").Content;
-                    eqmt2.w10 = _melsecMcNet.ReadInt16("W10").Content / 10;
-                    eqmt2.d9500 = _melsecMcNet.ReadInt32("D9500").Content;
-                    eqmt2.d9502 = _melsecMcNet.ReadInt32("D9502").Content;
-                    eqmt2.d9554 = _melsecMcNet.ReadInt32("D9554").Content;
-                    eqmt2.d9504 = _melsecMcNet.ReadInt32("D9504").Content;
-                    eqmt2.d9506 = _melsecMcNet.ReadInt32("D9506").Content;
-                    eqmt2.d9508 = _melsecMcNet.ReadInt32("D9508").Content;
-                    eqmt2.d9510 = _melsecMcNet.ReadInt32("D9510").Content;
-                    eqmt2.d9522 = _melsecMcNet.ReadInt32("D9522").Content;
-                    eqmt2.d9524 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9524").Content);
-                    eqmt2.d9526 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9526").Content);
-                    eqmt2.d9528 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9528").Content);
-                    eqmt2.d9530 = _melsecMcNet.ReadInt32("D9530").Content;
+                    eqmt2.d2000 = ContentOf(_melsecMcNet.ReadInt16("D2000"));
+                    eqmt2.w10 = ContentOf(_melsecMcNet.ReadInt16("W10")) / 10;
+                    eqmt2.d9500 = ContentOf(_melsecMcNet.ReadInt32("D9500"));
+                    eqmt2.d9502 = ContentOf(_melsecMcNet.ReadInt32("D9502"));
+                    eqmt2.d9554 = ContentOf(_melsecMcNet.ReadInt32("D9554"));
+                    eqmt2.d9504 = ContentOf(_melsecMcNet.ReadInt32("D9504"));
+                    eqmt2.d9506 = ContentOf(_melsecMcNet.ReadInt32("D9506"));
+                    eqmt2.d9508 = ContentOf(_melsecMcNet.ReadInt32("D9508"));
+                    eqmt2.d9510 = ContentOf(_melsecMcNet.ReadInt32("D9510"));
+                    eqmt2.d9522 = ContentOf(_melsecMcNet.ReadInt32("D9522"));
+                    eqmt2.d9524 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9524")));
+                    eqmt2.d9526 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9526")));
+                    eqmt2.d9528 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9528")));
+                    eqmt2.d9530 = ContentOf(_melsecMcNet.ReadInt32("D9530"));
 
                     //记录完整的历史数据
                     var product_type = "1";
@@ -170,20 +170,20 @@ namespace dralavel.Services.ReadPLC
                 var connSuccess = ConnectPLC(input.ip, input.port[0]);
                 if (connSuccess)
                 {
-                    eqmt20.d2000 = _melsecMcNet.ReadInt16("D2000").Content;
-                    eqmt20.w10 = _melsecMcNet.ReadInt16("W10").Content / 10;
-                    eqmt20.d9500 = _melsecMcNet.ReadInt32("D9500").Content;
-                    eqmt20.d9502 = _melsecMcNet.ReadInt32("D9502").Content;
-                    eqmt20.d9554 = _melsecMcNet.ReadInt32("D9554").Content;
-                    eqmt20.d9504 = _melsecMcNet.ReadInt32("D9504").Content;
-                    eqmt20.d9506 = _melsecMcNet.ReadInt32("D9506").Content;
-                    eqmt20.d9508 = _melsecMcNet.ReadInt32("D9508").Content;
-                    eqmt20.d9510 = _melsecMcNet.ReadInt32("D9510").Content;
-                    eqmt20.d9522 = _melsecMcNet.ReadInt32("D9522").Content;
-                    eqmt20.d9524 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9524").Content);
-                    eqmt20.d9526 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9526").Content);
-                    eqmt20.d9528 = UtilConvert.ObjToDecimal(_melsecMcNet.ReadFloat("D9528").Content);
-                    eqmt20.d9530 = _melsecMcNet.ReadInt32("D9530").Content;
+                    eqmt20.d2000 = ContentOf(_melsecMcNet.ReadInt16("D2000"));
+                    eqmt20.w10 = ContentOf(_melsecMcNet.ReadInt16("W10")) / 10;
+                    eqmt20.d9500 = ContentOf(_melsecMcNet.ReadInt32("D9500"));
+                    eqmt20.d9502 = ContentOf(_melsecMcNet.ReadInt32("D9502"));
+                    eqmt20.d9554 = ContentOf(_melsecMcNet.ReadInt32("D9554"));
+                    eqmt20.d9504 = ContentOf(_melsecMcNet.ReadInt32("D9504"));
+                    eqmt20.d9506 = ContentOf(_melsecMcNet.ReadInt32("D9506"));
+                    eqmt20.d9508 = ContentOf(_melsecMcNet.ReadInt32("D9508"));
+                    eqmt20.d9510 = ContentOf(_melsecMcNet.ReadInt32("D9510"));
+                    eqmt20.d9522 = ContentOf(_melsecMcNet.ReadInt32("D9522"));
+                    eqmt20.d9524 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9524")));
+                    eqmt20.d9526 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9526")));
+                    eqmt20.d9528 = UtilConvert.ObjToDecimal(ContentOf(_melsecMcNet.ReadFloat("D9528")));
+                    eqmt20.d9530 = ContentOf(_melsecMcNet.ReadInt32("D9530"));
 
                     //记录完整的历史数据
                     var product_type = "1";

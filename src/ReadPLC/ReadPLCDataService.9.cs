@@ -25,8 +25,8 @@ namespace dralavel.Services.ReadPLC
 
             var shiftBeginTime = mHelper.FormatTime(DateTime.Now);
 
-            var shiftData = (await DBServerProvider.DB.Queryable<EqmtCollectDailyShift>().Where(x => shiftBeginTime >= x.shift_begin_time && shiftBeginTime < x.shift_end_time).ToListAsync()).FirstOrDefault();
-            var preShiftData = (await DBServerProvider.DB.Queryable<EqmtCollectDailyShift>().Where(x => shiftBeginTime.AddDays(-1) >= x.shift_begin_time && shiftBeginTime.AddDays(-1) < x.shift_end_time).ToListAsync()).FirstOrDefault();
+            var shiftData = (await DBServerProvider.DB.Queryable<EqmtCollectDailyShift>().Where(x => shiftBeginTime >= x.shift_begin_time && shiftBeginTime < x.shift_end_time).ToListAsync()).FirstOrDefault() ?? new EqmtCollectDailyShift();
+            var preShiftData = (await DBServerProvider.DB.Queryable<EqmtCollectDailyShift>().Where(x => shiftBeginTime.AddDays(-1) >= x.shift_begin_time && shiftBeginTime.AddDays(-1) < x.shift_end_time).ToListAsync()).FirstOrDefault() ?? new EqmtCollectDailyShift();
 
             var exceptAddList = exceptList.GroupJoin(exceptMasterList, r => r.except_type, x => x.except_type_id, (r, names) => new { r, names }).SelectMany(a => a.names.DefaultIfEmpty(), (a, mname) => new EqmtCollectQCResult
             {
@@ -40,7 +40,7 @@ namespace dralavel.Services.ReadPLC
                 qc_result = a.r.qc_result,
             });
 
-            await DBServerProvider.DB.DeleteAsync(DBServerProvider.DB.Queryable<EqmtExceptHis>());
+            await DBServerProvider.DB.DeleteAsync(DBServerProvider.DB.Queryable<EqmtExceptHis>().Where(x => x.collect_id == pubData.collect_id));
             await DBServerProvider.DB.InsertAsync(exceptList);
 
             await DBServerProvider.DB.Storageable(exceptAddList.ToList())
@@ -50,20 +50,24 @@ namespace dralavel.Services.ReadPLC
             await DBServerProvider.DB.Storageable(new EqmtBase
             {
                 eqmt_id = pubData.eqmt_id,
+                eqmt_code = baseList.eqmt_code,
+                line_name = baseList.line_name,
+                product = baseList.product,
+                strand_speed = baseList.strand_speed,
                 eqmt_using = pubData.eqmt_using,
                 eqmt_structure = exceptList.Any(x => x.eqmt_except_level == 3) ? 0 : 1,
                 eqmt_valid = exceptList.Any(x => x.eqmt_except_level == 3 || x.eqmt_except_level == 2) ? 0 : 1,
                 lot_num = pubData.lot_num,
                 product_code = pubData.product_code,
                 eqmt_status_code = pubData.eqmt_status_code,
-                crack_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? ((shiftData.total_cnt - shiftData.qualified_cnt) / shiftData.total_cnt).ToString("00.00%") : "0",
-                yield_rate = eqmt_statusTypy.Any(x => pubData.eqmt_status_code == (int)x) ? ((shiftData.total_cnt + preShiftData.total_cnt - shiftData.qualified_cnt - preShiftData.qualified_cnt) / (shiftData.total_cnt + preShiftData.total_cnt)).ToString("00.00%") : "0",
+                crack_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt != 0 ? ((shiftData.total_cnt - shiftData.qualified_cnt) / shiftData.total_cnt).ToString("00.00%") : "0",
+                yield_rate = eqmt_statusTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt + preShiftData.total_cnt != 0 ? ((shiftData.qualified_cnt + preShiftData.qualified_cnt) / (shiftData.total_cnt + preShiftData.total_cnt)).ToString("00.00%") : "0",
                 mtbf = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
                 mttr = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
                 nameplate_capacity = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
                 output_reality = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.total_cnt : 0,
                 design_capacity = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
-                capacity_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? (shiftData.total_cnt / shiftData.p_total_cnt) : 0,
+                capacity_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.p_total_cnt != 0 ? (shiftData.total_cnt / shiftData.p_total_cnt) : 0,
             }).ExecuteCommandAsync();
         }
     }

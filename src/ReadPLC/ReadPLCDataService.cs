@@ -74,5 +74,13 @@ namespace dralavel.Services.ReadPLC
         {
             _melsecMcNet.ConnectClose();
         }
+
+        /// <summary>
+        /// The value that a read gave; a failed read throws, so that no reading with its default value is stored.
+        /// </summary>
+        private static T ContentOf<T>(OperateResult<T> result)
+        {
+            return result.IsSuccess ? result.Content : throw new InvalidOperationException(result.Message);
+        }
     }
 }
