@@ -65,27 +65,27 @@ namespace dralavel.Services.ReadPLC
             var lineLastData = (await _eqmtPubRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id)).OrderByDescending(x=>x.gmt_create).FirstOrDefault();
             if (lineLastData == null)
             {
-                ret.add_qty =(long)pubData.intraday_product_qty;
-                ret.add_qty_ok = (long)pubData.intraday_ok_qty;
-                ret.add_qty_ng = (long)pubData.intraday_ng_qty;
-                ret.add_during_time = (decimal)pubData.intraday_eqmt_run_time;
+                ret.add_qty = pubData.intraday_product_qty;
+                ret.add_qty_ok = pubData.intraday_ok_qty;
+                ret.add_qty_ng = pubData.intraday_ng_qty;
+                ret.add_during_time = pubData.intraday_eqmt_run_time;
             }
             else
             {
                 if (pubData.intraday_product_qty >= lineLastData.intraday_product_qty)
                 {
-                    ret.add_qty = (long)(pubData.intraday_product_qty - lineLastData.intraday_product_qty);
-                    ret.add_qty_ok = (long)(pubData.intraday_ok_qty - lineLastData.intraday_ok_qty);
-                    ret.add_qty_ng = (long)(pubData.intraday_ng_qty - lineLastData.intraday_ng_qty);
+                    ret.add_qty = pubData.intraday_product_qty - lineLastData.intraday_product_qty;
+                    ret.add_qty_ok = pubData.intraday_ok_qty - lineLastData.intraday_ok_qty;
+                    ret.add_qty_ng = pubData.intraday_ng_qty - lineLastData.intraday_ng_qty;
                     TimeSpan ts = (ret.gmt_create ?? DateTime.Now) - (lineLastData.gmt_create ?? DateTime.Now);
                     ret.add_during_time = Convert.ToInt32(ts.TotalSeconds);
                 }
                 else
                 {
-                    ret.add_qty = (long)pubData.intraday_product_qty;
-                    ret.add_qty_ok = (long)pubData.intraday_ok_qty;
-                    ret.add_qty_ng = (long)pubData.intraday_ng_qty;
-                    ret.add_during_time = (decimal)pubData.intraday_eqmt_run_time;
+                    ret.add_qty = pubData.intraday_product_qty;
+                    ret.add_qty_ok = pubData.intraday_ok_qty;
+                    ret.add_qty_ng = pubData.intraday_ng_qty;
+                    ret.add_during_time = pubData.intraday_eqmt_run_time;
                 }
             }
 

@@ -13,7 +13,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
         var eqmt = (await _eqmtBaseRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id)).FirstOrDefault();
         var product = (await _eqmtProductSpecRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id && x.product_type == pubData.product_type)).FirstOrDefault();
         var prodExcept = await _eqmtExceptMasterRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id);
-        var lastCollect = (await _eqmtCollectDailyShiftRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id)).            OrderByDescending(x => x.shift_begin_dt).FirstOrDefault();
+        var lastCollect = (await _eqmtCollectDailyShiftRep.QueryAsync(x => x.eqmt_id == pubData.eqmt_id)).OrderByDescending(x => x.shift_begin_dt).FirstOrDefault();
         var shiftBeginTime = DateTime.Now;
         var model = new EqmtCollectDailyShift();
 
@@ -47,7 +47,6 @@ public partial class ReadPLCDataService : IReadPLCDataService
 
                 model.oee = CalOEE(pubData, eqmt?.strand_speed, model.speed);
                 await _eqmtCollectDailyShiftRep.InsertAsync(model);
-                shiftBeginTime = shiftBeginTime;
                 isErrorStop = pubData.intraday_eqmt_stop_times > 0;
             }
             else

@@ -42,7 +42,7 @@ namespace dralavel.Services.ReadPLC
                     {
                         eqmt13.l273 = Convert.ToByte(L271.Content[2]);
                     }
-                    eqmt13.d60 = (int)_melsecMcNet.ReadInt16("D60").Content;
+                    eqmt13.d60 = _melsecMcNet.ReadInt16("D60").Content;
                     eqmt13.d5030 = _melsecMcNet.ReadInt32("D5030").Content;
                     eqmt13.d5032 = _melsecMcNet.ReadInt32("D5032").Content;
                     eqmt13.d10398 = _melsecMcNet.ReadInt32("D10398").Content;
@@ -55,24 +55,24 @@ namespace dralavel.Services.ReadPLC
                     eqmt13.d10250 = _melsecMcNet.ReadInt32("D10250").Content;
                     eqmt13.d10260 = _melsecMcNet.ReadInt32("D10260").Content;
                     eqmt13.d10270 = _melsecMcNet.ReadInt32("D10270").Content;
-                    eqmt13.d900 = (int)_melsecMcNet.ReadInt16("D900").Content;
-                    eqmt13.d901 = (int)_melsecMcNet.ReadInt16("D901").Content;
-                    eqmt13.d902 = (int)_melsecMcNet.ReadInt16("D902").Content;
-                    eqmt13.d903 = (int)_melsecMcNet.ReadInt16("D903").Content;
-                    eqmt13.d904 = (int)_melsecMcNet.ReadInt16("D904").Content;
-                    eqmt13.d905 = (int)_melsecMcNet.ReadInt16("D905").Content;
-                    eqmt13.d906 = (int)_melsecMcNet.ReadInt16("D906").Content;
-                    eqmt13.d907 = (int)_melsecMcNet.ReadInt16("D907").Content;
-                    eqmt13.d908 = (int)_melsecMcNet.ReadInt16("D908").Content;
-                    eqmt13.d909 = (int)_melsecMcNet.ReadInt16("D909").Content;
-                    eqmt13.d910 = (int)_melsecMcNet.ReadInt16("D910").Content;
-                    eqmt13.d911 = (int)_melsecMcNet.ReadInt16("D911").Content;
-                    eqmt13.d950 = (int)_melsecMcNet.ReadUInt16("D950").Content;
-                    eqmt13.d952 = (int)_melsecMcNet.ReadUInt16("D952").Content;
-                    eqmt13.d954 = (int)_melsecMcNet.ReadUInt16("D954").Content;
-                    eqmt13.d10900 = (int)_melsecMcNet.ReadUInt16("D10900").Content;
-                    eqmt13.d10950 = (int)_melsecMcNet.ReadUInt16("D10950").Content;
-                    eqmt13.d10970 = (int)_melsecMcNet.ReadUInt16("D10970").Content;
+                    eqmt13.d900 = _melsecMcNet.ReadInt16("D900").Content;
+                    eqmt13.d901 = _melsecMcNet.ReadInt16("D901").Content;
+                    eqmt13.d902 = _melsecMcNet.ReadInt16("D902").Content;
+                    eqmt13.d903 = _melsecMcNet.ReadInt16("D903").Content;
+                    eqmt13.d904 = _melsecMcNet.ReadInt16("D904").Content;
+                    eqmt13.d905 = _melsecMcNet.ReadInt16("D905").Content;
+                    eqmt13.d906 = _melsecMcNet.ReadInt16("D906").Content;
+                    eqmt13.d907 = _melsecMcNet.ReadInt16("D907").Content;
+                    eqmt13.d908 = _melsecMcNet.ReadInt16("D908").Content;
+                    eqmt13.d909 = _melsecMcNet.ReadInt16("D909").Content;
+                    eqmt13.d910 = _melsecMcNet.ReadInt16("D910").Content;
+                    eqmt13.d911 = _melsecMcNet.ReadInt16("D911").Content;
+                    eqmt13.d950 = _melsecMcNet.ReadUInt16("D950").Content;
+                    eqmt13.d952 = _melsecMcNet.ReadUInt16("D952").Content;
+                    eqmt13.d954 = _melsecMcNet.ReadUInt16("D954").Content;
+                    eqmt13.d10900 = _melsecMcNet.ReadUInt16("D10900").Content;
+                    eqmt13.d10950 = _melsecMcNet.ReadUInt16("D10950").Content;
+                    eqmt13.d10970 = _melsecMcNet.ReadUInt16("D10970").Content;
 
 
                     var except01 = new List<string>();

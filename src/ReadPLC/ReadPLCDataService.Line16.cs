@@ -112,8 +112,8 @@ namespace dralavel.Services.ReadPLC
                         newPub.eqmt_status = 0;//------报警/故障状态/维修状态防止重点停机与机台意外停机混淆
                     }
 
-                    newPub.eqmt_except_flag = Convert.ToByte(except01.Count > 0 ? true : false);
-                    newPub.eqmt_alarm_flag = Convert.ToByte(except02.Count > 0 ? true : false);
+                    newPub.eqmt_except_flag = Convert.ToByte(except01.Count > 0);
+                    newPub.eqmt_alarm_flag = Convert.ToByte(except02.Count > 0);
                     //设备异常列表
                     List<EqmtExceptHis> exceptHisList = new List<EqmtExceptHis>();
                     var exceptList01 = except01.Select(r => new EqmtExceptHis

@@ -28,8 +28,8 @@ namespace dralavel.Services.ReadPLC
                 var connSuccess = ConnectPLC(input.ip, input.port[0]);
                 if (connSuccess)
                 {
-                    eqmt7.d2000 = (int)ContentOf(_melsecMcNet.ReadInt16("D2000"));
-                    eqmt7.w10 = (int)ContentOf(_melsecMcNet.ReadInt32("W10")) / 10;
+                    eqmt7.d2000 = ContentOf(_melsecMcNet.ReadInt16("D2000"));
+                    eqmt7.w10 = ContentOf(_melsecMcNet.ReadInt32("W10")) / 10;
                     eqmt7.d9500 = ContentOf(_melsecMcNet.ReadInt32("D9500"));
                     eqmt7.d9502 = ContentOf(_melsecMcNet.ReadInt32("D9502"));
                     eqmt7.d9554 = ContentOf(_melsecMcNet.ReadInt32("D9554"));
