@@ -73,7 +73,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
             }
             if (isErrorStop)
             {
-                var eqmtExcepts = exceptList.GroupJoin(prodExcept, r => r.registor_address, m => m.registor_address, (r, ml) => new { r, ml }).SelectMany(a => a.ml.DefaultIfEmpty(), (a, m) => ConvertExept(a.r, m));
+                var eqmtExcepts = exceptList.GroupJoin(prodExcept, r => r.registor_address, m => m.registor_address, (r, ml) => new { r, ml }).SelectMany(a => a.ml.DefaultIfEmpty(), (a, m) => ConvertExcept(a.r, m));
                 List<int> targetTypes = new List<int> { 1, 2, 3 };
                 await _eqmtExceptRep.InsertAsync(eqmtExcepts.Where(x => targetTypes.Contains(x.except_type ?? 0)));
             }
@@ -85,7 +85,7 @@ public partial class ReadPLCDataService : IReadPLCDataService
 
     }
 
-    private static EqmtExcept ConvertExept(EqmtExceptHis reading, EqmtExceptMaster? master)
+    private static EqmtExcept ConvertExcept(EqmtExceptHis reading, EqmtExceptMaster? master)
     {
         return new EqmtExcept
         {

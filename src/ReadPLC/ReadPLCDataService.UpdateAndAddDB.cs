@@ -10,12 +10,12 @@ namespace dralavel.Services.ReadPLC
         /// <summary>
         /// Statuses under which the shift's crack rate, MTBF/MTTR and capacities are written.
         /// </summary>
-        private static readonly List<EqmtStatus> eqmt_status_codeTypy = new List<EqmtStatus> { EqmtStatus.Running };
+        private static readonly List<EqmtStatus> eqmt_status_codeTypes = new List<EqmtStatus> { EqmtStatus.Running };
 
         /// <summary>
         /// Statuses under which the two shifts' yield rate is written.
         /// </summary>
-        private static readonly List<EqmtStatus> eqmt_statusTypy = new List<EqmtStatus> { EqmtStatus.Running };
+        private static readonly List<EqmtStatus> eqmt_statusTypes = new List<EqmtStatus> { EqmtStatus.Running };
 
         public async Task UpdateAndAddDBAsync(EqmtPubData pubData, List<EqmtExceptHis> exceptList)
         {
@@ -60,14 +60,14 @@ namespace dralavel.Services.ReadPLC
                 lot_num = pubData.lot_num,
                 product_code = pubData.product_code,
                 eqmt_status_code = pubData.eqmt_status_code,
-                crack_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt != 0 ? ((shiftData.total_cnt - shiftData.qualified_cnt) / shiftData.total_cnt).ToString("00.00%") : "0",
-                yield_rate = eqmt_statusTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt + preShiftData.total_cnt != 0 ? ((shiftData.qualified_cnt + preShiftData.qualified_cnt) / (shiftData.total_cnt + preShiftData.total_cnt)).ToString("00.00%") : "0",
-                mtbf = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
-                mttr = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
-                nameplate_capacity = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
-                output_reality = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.total_cnt : 0,
-                design_capacity = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
-                capacity_rate = eqmt_status_codeTypy.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.p_total_cnt != 0 ? (shiftData.total_cnt / shiftData.p_total_cnt) : 0,
+                crack_rate = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt != 0 ? ((shiftData.total_cnt - shiftData.qualified_cnt) / shiftData.total_cnt).ToString("00.00%") : "0",
+                yield_rate = eqmt_statusTypes.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.total_cnt + preShiftData.total_cnt != 0 ? ((shiftData.qualified_cnt + preShiftData.qualified_cnt) / (shiftData.total_cnt + preShiftData.total_cnt)).ToString("00.00%") : "0",
+                mtbf = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
+                mttr = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.plan_work_time : 0,
+                nameplate_capacity = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
+                output_reality = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.total_cnt : 0,
+                design_capacity = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) ? shiftData.p_total_cnt : 0,
+                capacity_rate = eqmt_status_codeTypes.Any(x => pubData.eqmt_status_code == (int)x) && shiftData.p_total_cnt != 0 ? (shiftData.total_cnt / shiftData.p_total_cnt) : 0,
             }).ExecuteCommandAsync();
         }
     }
