@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.Dynamic;
 using dralavel.Model.Entity;
+using dralavel.Model.Enum;
 using dralavel.Repository;
 
 namespace dralavel.Services.ReadPLC
@@ -101,15 +102,15 @@ namespace dralavel.Services.ReadPLC
                     //设备状态 0停机 1运行 
                     if (eqmt16.m6490 == 1)
                     {
-                        newPub.eqmt_status = 2;//------30#停机状态
+                        newPub.eqmt_status = (byte)EqmtStatus.KeyStop;//------30#停机状态
                     }
                     else if (eqmt16.m40 == 1)
                     {
-                        newPub.eqmt_status = 1;//------8#生产状态
+                        newPub.eqmt_status = (byte)EqmtStatus.Running;//------8#生产状态
                     }
                     else
                     {
-                        newPub.eqmt_status = 0;//------报警/故障状态/维修状态防止重点停机与机台意外停机混淆
+                        newPub.eqmt_status = (byte)EqmtStatus.Stopped;//------报警/故障状态/维修状态防止重点停机与机台意外停机混淆
                     }
 
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count > 0);

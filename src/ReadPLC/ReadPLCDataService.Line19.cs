@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using dralavel.Model.Entity;
+using dralavel.Model.Enum;
 
 namespace dralavel.Services.ReadPLC
 {
@@ -108,11 +109,11 @@ namespace dralavel.Services.ReadPLC
                     newPub.intraday_eqmt_work_rate = eqmt19.d4080;
                     newPub.intraday_eqmt_stop_times = 0;
                     if (eqmt19.m6490 == 1)
-                        newPub.eqmt_status = 2;
+                        newPub.eqmt_status = (byte)EqmtStatus.KeyStop;
                     else if (eqmt19.m40 == 1)
-                        newPub.eqmt_status = 1;
+                        newPub.eqmt_status = (byte)EqmtStatus.Running;
                     else
-                        newPub.eqmt_status = 0;
+                        newPub.eqmt_status = (byte)EqmtStatus.Stopped;
 
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count() > 0);
                     newPub.eqmt_alarm_flag = Convert.ToByte((except02.Count() > 0));

@@ -4,6 +4,7 @@ using HslCommunication.Profinet.Melsec;
 using Microsoft.Extensions.Logging;
 using dralavel.Common;
 using dralavel.Model.Entity;
+using dralavel.Model.Enum;
 using dralavel.Repository;
 
 namespace dralavel.Services.ReadPLC
@@ -115,15 +116,15 @@ namespace dralavel.Services.ReadPLC
                     newPub.intraday_eqmt_stop_times = entity.r689;
                     if (entity.m6490 == 1)
                     {
-                        newPub.eqmt_status = 2;
+                        newPub.eqmt_status = (byte)EqmtStatus.KeyStop;
                     }
                     else if (entity.m610 == 1)
                     {
-                        newPub.eqmt_status = 1;
+                        newPub.eqmt_status = (byte)EqmtStatus.Running;
                     }
                     else
                     {
-                        newPub.eqmt_status = 0;
+                        newPub.eqmt_status = (byte)EqmtStatus.Stopped;
                     }
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count() > 0);
                     newPub.eqmt_alarm_flag = Convert.ToByte(except02.Count() > 0);
@@ -264,15 +265,15 @@ namespace dralavel.Services.ReadPLC
                     newPub.intraday_eqmt_stop_times = entity.r689;
                     if (entity.m6490 == 1)
                     {
-                        newPub.eqmt_status = 2;
+                        newPub.eqmt_status = (byte)EqmtStatus.KeyStop;
                     }
                     else if (entity.m610 == 1)
                     {
-                        newPub.eqmt_status = 1;
+                        newPub.eqmt_status = (byte)EqmtStatus.Running;
                     }
                     else
                     {
-                        newPub.eqmt_status = 0;
+                        newPub.eqmt_status = (byte)EqmtStatus.Stopped;
                     }
                     newPub.eqmt_except_flag = Convert.ToByte(except01.Count() > 0);
                     newPub.eqmt_alarm_flag = Convert.ToByte(except02.Count() > 0);
